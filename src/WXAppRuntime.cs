@@ -1,6 +1,6 @@
 using System;
 using RestSharp;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 
 using TravelExternals.Redis;
 using StackExchange.Redis;

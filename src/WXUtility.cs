@@ -1,5 +1,5 @@
 using System;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 
 namespace TravelWXLib
 {

@@ -14,8 +14,10 @@ namespace TravelWXLib
     /// </summary>
     class WxHttpClient : IDisposable
     {
-        private static String BaseBinUrl = "https://api.weixin.qq.com/cgi-bin/";
-        private static String BaseSnsUrl = "https://api.weixin.qq.com/sns/";
+        // The platform API's root comes from the WX_API_URL setting, read once.
+        private static String BaseApiUrl = Environment.GetEnvironmentVariable("WX_API_URL") ?? "https://api.weixin.qq.com/";
+        private static String BaseBinUrl = BaseApiUrl + "cgi-bin/";
+        private static String BaseSnsUrl = BaseApiUrl + "sns/";
 
         private const string quote = "\"";
 

@@ -91,7 +91,7 @@ namespace TravelWXLib.Models
             {
                 // Url and PicUrl are URL-decoded before escaping, so a percent-encoded address
                 // such as %2F is sent as /.
-                string t = spliter + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(RestSharp.Extensions.MonoHttp.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(RestSharp.Extensions.MonoHttp.HttpUtility.UrlDecode(item.PicUrl)) + "'}";
+                string t = spliter + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.PicUrl)) + "'}";
                 strb.Append(t);
                 // A comma goes before every item except the first.
                 spliter = ",";
