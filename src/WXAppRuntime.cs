@@ -280,7 +280,7 @@ namespace TravelWXLib
         {
             // redirect_uri is URL-encoded because it travels as a query value.
             string loginUri = string.Format("https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}&connect_redirect=1#wechat_redirect",
-            WxAppInfo.AppId, HttpUtility.UrlEncode(uri), "snsapi_base", state);
+            WxAppInfo.AppId, HttpUtility.UrlEncode(uri), scope, state);
 
             return loginUri;
         }
