@@ -37,11 +37,11 @@ namespace TravelWXLib.Models
                 if (msgTypeMap == null)
                 {
                     msgTypeMap = new Dictionary<WxMsgTypeConst, string>();
-                    // NEWS, VOICE and NODEFINED have no entry, so parsing "voice" falls through to
-                    // TEXT in toWxMsgTypeConst.
+                    // NEWS and NODEFINED have no entry, so toWxMsgTypeConst never returns NEWS.
                     msgTypeMap.Add(WxMsgTypeConst.TEXT, "TEXT");
                     msgTypeMap.Add(WxMsgTypeConst.IMAGE, "IMAGE");
                     msgTypeMap.Add(WxMsgTypeConst.VIDEO, "VIDEO");
+                    msgTypeMap.Add(WxMsgTypeConst.VOICE, "VOICE");
                     msgTypeMap.Add(WxMsgTypeConst.LINK, "LINK");
                     msgTypeMap.Add(WxMsgTypeConst.LOCATION, "LOCATION");
                     msgTypeMap.Add(WxMsgTypeConst.EVENT, "EVENT");
@@ -98,9 +98,8 @@ namespace TravelWXLib.Models
                 if (kv.Value.Equals(wxMsgTypeName, StringComparison.OrdinalIgnoreCase))
                     return kv.Key;
 
-            // Unknown names default to TEXT, not NODEFINED, so an unrecognised message is handled
-            // as text.
-            return WxMsgTypeConst.TEXT;
+            // Unknown names become NODEFINED, so an unrecognised message is parsed as a base message.
+            return WxMsgTypeConst.NODEFINED;
         }
     }
 }

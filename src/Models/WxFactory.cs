@@ -78,16 +78,17 @@ namespace TravelWXLib.Models
                         return parseSubEventMessage(root);
                     case WxEventConst.ENTER:
                         return parseEnterEventMessage(root);
+                    case WxEventConst.SCANCODE_PUSH:
                     case WxEventConst.SCANCODE_WAITMSG:
                         return parseScanMenuEventMessage(root);
-                    // Events without their own parser, including SCANCODE_PUSH, keep only the base
-                    // fields and the default NOEVENT.
+                    // Events without their own parser keep only the base fields and the default
+                    // NOEVENT.
                     default:
                         return parseBase<WxEventMessage>(root);
                 }
             }
-            // VOICE and NEWS map to TEXT when parsed, so this line handles only types that map to
-            // none of the cases above.
+            // Types with no entry in the map, such as shortvideo, are parsed as NODEFINED and end
+            // here.
             return parseBase<WxBaseMessage>(root);
         }
         //基础信息解析
@@ -111,11 +112,11 @@ namespace TravelWXLib.Models
             // Falls back to the local time when CreateTime is empty or not numeric.
             retVal.CreateTime = DateTime.Now;
 
-            long ticks;
-            // The number is used as DateTime ticks (100 ns units since year 1), not seconds, so a
-            // value of 1500000000 becomes a time about 150 seconds past midnight on 1 Jan year 1.
-            if (!string.IsNullOrEmpty(createTime) && long.TryParse(createTime, out ticks))
-                retVal.CreateTime = new DateTime(ticks);
+            long seconds;
+            // The platform sends a Unix time in seconds; it is given in local time, like the
+            // fallback.
+            if (!string.IsNullOrEmpty(createTime) && long.TryParse(createTime, out seconds))
+                retVal.CreateTime = DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime;
 
             return retVal;
         }
@@ -167,9 +168,6 @@ namespace TravelWXLib.Models
             return msg;
         }
 
-        /// <summary>
-        /// Only reachable when called directly, since the type switch above never produces VOICE.
-        /// </summary>
         static WxVoiceMessage parseVoiceMessage(XElement xml)
         {
             WxVoiceMessage msg = parseBase<WxVoiceMessage>(xml);
@@ -278,6 +276,7 @@ namespace TravelWXLib.Models
             evt.Event = eventName.toWxEventConst();
             evt.Latitude = xml.Element("Latitude").Value;
             evt.Longitude = xml.Element("Longitude").Value;
+            evt.Precision = xml.Element("Precision").Value;
 
             return evt;
         }
@@ -302,11 +301,13 @@ namespace TravelWXLib.Models
             var eventName = xml.Element("Event").Value.ToString();
             string eventKey = xml.Element("EventKey").Value;
 
-            // Both ScanCodeInfo and ScanResult must exist, or this throws.
+            // ScanCodeInfo, ScanType and ScanResult must all exist, or this throws.
+            var scanType = xml.Element("ScanCodeInfo").Element("ScanType").Value;
             var scanResult = xml.Element("ScanCodeInfo").Element("ScanResult").Value;
 
             evt.Event = eventName.toWxEventConst();
             evt.EventKey = eventKey;
+            evt.ScanType = scanType;
             evt.ScanResult = scanResult;
 
             return evt;

@@ -28,8 +28,8 @@ namespace TravelWXLib.Models
 
         public string ToXmlText()
         {
-            // CreateTime holds only milliseconds since midnight, as a fractional number, not a
-            // Unix time; for 10:00:00 it is 36000000.
+            // CreateTime holds only milliseconds since midnight, as a whole number, not a Unix
+            // time; for 10:00:00 it is 36000000.
             string text = string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
@@ -39,7 +39,7 @@ namespace TravelWXLib.Models
                                         "<MediaId><![CDATA[{3}]]></MediaId>\r\n" +
                                         "</Image>\r\n" +
                                         "</xml>",
-                                        this.ToUser, this.FromUser, this.CreateTime.TimeOfDay.TotalMilliseconds, this.MediaId);
+                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.MediaId);
             return text;
         }
 

@@ -29,17 +29,17 @@ namespace TravelWXLib.Models
 
         public string ToXmlText()
         {
-            // Title is not written to the XML.
             string text = string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
                                         "<CreateTime>{2}</CreateTime>\r\n" +
                                         "<MsgType><![CDATA[link]]></MsgType>\r\n" +
+                                        "<Title><![CDATA[{6}]]></Title>\r\n" +
                                         "<Description><![CDATA[{3}]]></Description>\r\n" +
                                         "<Url><![CDATA[{4}]]></Url>\r\n" +
                                         "<MsgId>{5}</MsgId>\r\n" +
                                         "</xml>",
-                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.Description, this.Url, this.MsgId);
+                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.Description, this.Url, this.MsgId, this.Title);
 
             return text;
         }

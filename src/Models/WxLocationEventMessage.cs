@@ -1,7 +1,7 @@
 namespace TravelWXLib.Models
 {
     /// <summary>
-    /// Precision is never filled by the factory.
+    /// Location event; the factory fills Latitude, Longitude and Precision.
     /// </summary>
     public class WxLocationEventMessage
         : WxEventMessage

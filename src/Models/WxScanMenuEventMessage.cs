@@ -1,7 +1,7 @@
 namespace TravelWXLib.Models
 {
     /// <summary>
-    /// Scan-menu event; ScanType is never filled by the factory.
+    /// Scan-menu event (scancode_push and scancode_waitmsg), with what was scanned.
     /// </summary>
     public class WxScanMenuEventMessage
         : WxEventMessage
