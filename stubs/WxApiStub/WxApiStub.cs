@@ -59,11 +59,6 @@ namespace WxApiStub
             new Thread(serve) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void serve()
         {
             while (true)
