@@ -9,26 +9,32 @@ using TravelWXLib.Models;
 namespace TravelWXLib
 {
     /// <summary>
-    /// Caches tokens in Redis and calls the platform API for the app held in WxAppInfo.
+    /// Caches tokens in Redis and calls the platform API for the app it was made with.
     /// </summary>
     public class WXAppRuntime : IDisposable
     {
         /// <summary>
-        /// This is static, so every instance and getOAuthRedirectUri share it. All Redis keys are
-        /// built from its AppId.
+        /// This is static: getOAuthRedirectUri reads it, and a parameterless instance takes the app
+        /// it holds when that instance is made.
         /// </summary>
         public static AppInfoModel WxAppInfo = AppInfoModel.GetInstance();
 
+        /// <summary>
+        /// The app this instance works for; its Redis keys and secret come from here.
+        /// </summary>
+        private readonly AppInfoModel appInfo;
+
         public WXAppRuntime()
         {
-
+            appInfo = WxAppInfo;
         }
 
         public WXAppRuntime(AppInfoModel wxAppInfo)
         {
-            // Overwrites the shared static, so every instance switches to this app, not only this
-            // one.
+            // Also sets the shared static that getOAuthRedirectUri and later parameterless
+            // instances read; instances made before keep their own app.
             WxAppInfo = wxAppInfo;
+            appInfo = wxAppInfo;
         }
 
         #region  --AccessToken--
@@ -38,7 +44,7 @@ namespace TravelWXLib
             RedisContext rdsContext = RedisContext.GetDefaultContext();
             // Uses the same key as SaveAccessToken. Putting the AppId in the key keeps each app's
             // token separate.
-            string tokenKey = string.Format("AppId:{0}:token", WxAppInfo.AppId);
+            string tokenKey = string.Format("AppId:{0}:token", appInfo.AppId);
 
             string token = rdsContext.Client.StringGet(tokenKey);
 
@@ -75,7 +81,7 @@ namespace TravelWXLib
             if (!string.IsNullOrEmpty(access_token))
             {
                 RedisContext redisContext = new RedisContext();
-                string tokenKey = string.Format("AppId:{0}:token", WxAppInfo.AppId);
+                string tokenKey = string.Format("AppId:{0}:token", appInfo.AppId);
 
                 redisContext.Client.StringSet(tokenKey, access_token, expiry: TimeSpan.FromMinutes(expiryMinutes));
             }
@@ -88,7 +94,7 @@ namespace TravelWXLib
             if (!string.IsNullOrEmpty(jsapi_token))
             {
                 RedisContext redisContext = new RedisContext();
-                string tokenKey = string.Format("AppId:{0}:jsapi_token", WxAppInfo.AppId);
+                string tokenKey = string.Format("AppId:{0}:jsapi_token", appInfo.AppId);
 
                 redisContext.Client.StringSet(tokenKey, jsapi_token, expiry: TimeSpan.FromMinutes(expiryMinutes));
             }
@@ -105,7 +111,7 @@ namespace TravelWXLib
             RedisContext rdsContext = new RedisContext();
             // Uses the same key as SaveJsApiToken. A fetch uses the access token the caller
             // passes, not one from the cache.
-            string tokenKey = string.Format("AppId:{0}:jsapi_token", WxAppInfo.AppId);
+            string tokenKey = string.Format("AppId:{0}:jsapi_token", appInfo.AppId);
 
             string jsTokenstr = rdsContext.Client.StringGet(tokenKey);
 
@@ -138,7 +144,7 @@ namespace TravelWXLib
         public string GetSignature()
         {
             RedisContext redisContext = new RedisContext();
-            string tokenKey = string.Format("AppId:{0}:signature", WxAppInfo.AppId);
+            string tokenKey = string.Format("AppId:{0}:signature", appInfo.AppId);
 
             // Returns null when nothing has been saved under this key.
             string sig = redisContext.Client.StringGet(tokenKey);
@@ -152,7 +158,7 @@ namespace TravelWXLib
         public void SaveSignature(string signature)
         {
             RedisContext redisContext = new RedisContext();
-            string tokenKey = string.Format("AppId:{0}:signature", WxAppInfo.AppId);
+            string tokenKey = string.Format("AppId:{0}:signature", appInfo.AppId);
 
             // Stored with no expiry, so the value stays until it is overwritten.
             redisContext.Client.StringSet(tokenKey, signature);
@@ -210,7 +216,7 @@ namespace TravelWXLib
             {
                 // Sends the app secret and the code from the login redirect. The openid is read
                 // from the parsed response.
-                openId = httpClient.fetchWeixinOpenId(WxAppInfo.AppId, WxAppInfo.AppSecret, code).GetCodeValue("openid");
+                openId = httpClient.fetchWeixinOpenId(appInfo.AppId, appInfo.AppSecret, code).GetCodeValue("openid");
             }
 
             return openId;
@@ -308,7 +314,7 @@ namespace TravelWXLib
         {
             WxHttpClient httpClient = new WxHttpClient();
 
-            return httpClient.GetWXAccessTokenResult(WxAppInfo.AppId, WxAppInfo.AppSecret);
+            return httpClient.GetWXAccessTokenResult(appInfo.AppId, appInfo.AppSecret);
         }
         #endregion
 

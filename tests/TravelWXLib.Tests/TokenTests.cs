@@ -15,11 +15,12 @@ namespace TravelWXLib.Tests
         public void SavedAccessTokenIsServedFromCachePerApp()
         {
             string appA = "wxA" + Guid.NewGuid().ToString("N"), appB = "wxB" + Guid.NewGuid().ToString("N");
-            Platform.App(appA).SaveAccessToken("token-of-a");
-            Platform.App(appB).SaveAccessToken("token-of-b");
+            WXAppRuntime runtimeA = Platform.App(appA), runtimeB = Platform.App(appB);
+            runtimeA.SaveAccessToken("token-of-a");
+            runtimeB.SaveAccessToken("token-of-b");
             int requests = Platform.Stub.Requests;
 
-            Assert.Equal("token-of-a", new WXAppRuntime(new AppInfoModel(appA, Platform.Secret)).GetAccessToken());
+            Assert.Equal("token-of-a", runtimeA.GetAccessToken());
             Assert.Equal("token-of-b", new WXAppRuntime(new AppInfoModel(appB, Platform.Secret)).GetAccessToken());
             Assert.Equal(requests, Platform.Stub.Requests);
         }
