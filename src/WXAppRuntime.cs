@@ -253,11 +253,8 @@ namespace TravelWXLib
             WxHttpClient httpClient = new WxHttpClient();
 
             // jsonText is sent unchanged and openId is not added here, so the body must already
-            // name the recipient.
-            httpClient.postMessage(access_token, openId, jsonText);
-
-
-            return true;
+            // name the recipient. True only when the platform answers errcode 0.
+            return httpClient.postMessage(access_token, openId, jsonText).GetCodeValue("errcode") == "0";
         }
 
         public bool PostMessage(string access_token, string openId, string jsonText, string templateId)
@@ -266,10 +263,7 @@ namespace TravelWXLib
 
             // templateId and openId are not written into the request, so jsonText must already
             // carry them.
-            httpClient.postMessage(access_token, templateId, openId, jsonText);
-
-
-            return true;
+            return httpClient.postMessage(access_token, templateId, openId, jsonText).GetCodeValue("errcode") == "0";
         }
         #endregion
 

@@ -92,6 +92,7 @@ namespace TravelWXLib.Tests
             Assert.True(runtime.PostMessage(token, Platform.Follower, new WxTextMessage { Content = "Say \"hi\"\nto Li's group" }));
             Assert.Equal(Platform.Follower, lastMessage().GetProperty("touser").GetString());
             Assert.Equal("Say \"hi\"\nto Li's group", lastMessage().GetProperty("text").GetProperty("content").GetString());
+            Assert.False(runtime.PostMessage(token, "oNobody", new WxTextMessage { Content = "Hello" }));
 
             WxNewsMessage news = new WxNewsMessage();
             news.Articles.Add(new WxNewsItem("Lake tour", "Two days", "http://travel.example/lake.jpg", "http://travel.example/lake"));
@@ -116,7 +117,9 @@ namespace TravelWXLib.Tests
             message.Data.Add("keyword1", "Lake tour");
             message.Data.Add("remark", "See you");
 
-            runtime.PostMessage(runtime.GetAccessToken(), Platform.Follower, message.ToJsonText(Platform.Follower), message.TemplateId);
+            string token = runtime.GetAccessToken();
+            Assert.False(runtime.PostMessage(token, "oNobody", message.ToJsonText("oNobody"), message.TemplateId));
+            Assert.True(runtime.PostMessage(token, Platform.Follower, message.ToJsonText(Platform.Follower), message.TemplateId));
 
             JsonElement sent = lastMessage();
             Assert.Equal(Platform.Follower, sent.GetProperty("touser").GetString());
