@@ -7,15 +7,15 @@ namespace TravelWXLib
     {
         public static string TicketEncode(string ticket)
         {
-            // "\/" is replaced before "/", because the other order would leave "\%2f". For
-            // example, a\/b/c becomes a%2fb%2fc.
-            return ticket.Replace("\\/", "%2f").Replace("/", "%2f");
+            // The JSON-escaped "\/" becomes "/" before the whole ticket is URL-encoded, so a\/b+c=
+            // becomes a%2fb%2bc%3d.
+            return HttpUtility.UrlEncode(ticket.Replace("\\/", "/"));
         }
 
         public static string TicketDecode(string ticket)
         {
-            // Restores the JSON-escaped form "\/", not a plain "/".
-            return ticket.Replace("%2f", "\\/");
+            // Restores the JSON-escaped form "\/", not a plain "/", and unescapes the rest.
+            return Uri.UnescapeDataString(ticket.Replace("%2f", "\\/"));
         }
 
         public static string getShowQrcodeUrl(string ticket)

@@ -46,7 +46,8 @@ namespace TravelWXLib.Tests
             Assert.Equal("600", temporary.GetCodeValue("expire_seconds"));
             Assert.Equal(123, Platform.Stub.QrScenes[ticket.Replace("\\/", "/")]);
             Assert.Equal("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket=" + ticket.Replace("\\/", "%2f"), WXUtility.getShowQrcodeUrl(ticket));
-            Assert.Equal(ticket, WXUtility.TicketDecode(WXUtility.TicketEncode(ticket)));
+            Assert.Equal("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket=gQH%2b8A%2fbc%3d%3d", WXUtility.getShowQrcodeUrl("gQH+8A\\/bc=="));
+            Assert.Equal("gQH+8A\\/bc==", WXUtility.TicketDecode(WXUtility.TicketEncode("gQH+8A\\/bc==")));
 
             ResponseResult limit = runtime.fetchQRCodeLimitTicket(token, 7);
             Assert.Equal(7, Platform.Stub.QrScenes[limit.GetCodeValue("ticket").Replace("\\/", "/")]);
