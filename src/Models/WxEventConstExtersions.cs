@@ -56,10 +56,16 @@ namespace TravelWXLib.Models
                     eventMap.Add(WxEventConst.CLICK, "CLICK");
                     eventMap.Add(WxEventConst.VIEW, "VIEW");
 
-                    // Events after SCANCODE_WAITMSG have no entry, so their names map to NOEVENT
-                    // and toWxEventName returns an empty string for them.
                     eventMap.Add(WxEventConst.SCANCODE_PUSH, "SCANCODE_PUSH");
                     eventMap.Add(WxEventConst.SCANCODE_WAITMSG, "SCANCODE_WAITMSG");
+                    eventMap.Add(WxEventConst.PIC_SYSPHOTO, "PIC_SYSPHOTO");
+                    eventMap.Add(WxEventConst.PIC_PHOTO_OR_ALBUM, "PIC_PHOTO_OR_ALBUM");
+                    eventMap.Add(WxEventConst.PIC_WEIXIN, "PIC_WEIXIN");
+                    eventMap.Add(WxEventConst.TEMPLATESENDJOBFINISH, "TEMPLATESENDJOBFINISH");
+
+                    // LOCATION_SELECT has no entry, so its name maps to NOEVENT and toWxEventName
+                    // returns an empty string for it: its push carries SendLocationInfo, not the
+                    // Latitude that parseLocationEventMessage requires.
 
                 }
             }

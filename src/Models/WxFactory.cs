@@ -81,10 +81,11 @@ namespace TravelWXLib.Models
                     case WxEventConst.SCANCODE_PUSH:
                     case WxEventConst.SCANCODE_WAITMSG:
                         return parseScanMenuEventMessage(root);
-                    // Events without their own parser keep only the base fields and the default
-                    // NOEVENT.
+                    // Events without their own parser keep only the base fields and their Event.
                     default:
-                        return parseBase<WxEventMessage>(root);
+                        WxEventMessage evt = parseBase<WxEventMessage>(root);
+                        evt.Event = key;
+                        return evt;
                 }
             }
             // Types with no entry in the map, such as shortvideo, are parsed as NODEFINED and end

@@ -85,6 +85,9 @@ namespace TravelWXLib.Tests
                     "<ScanCodeInfo><ScanType><![CDATA[qrcode]]></ScanType><ScanResult><![CDATA[booking-9]]></ScanResult></ScanCodeInfo>");
                 Assert.Equal((kind, "CHECKIN", "qrcode", "booking-9"), (scanMenu.Event, scanMenu.EventKey, scanMenu.ScanType, scanMenu.ScanResult));
             }
+
+            WxEventMessage finished = pushEvent<WxEventMessage>("TEMPLATESENDJOBFINISH", "<MsgID>200163836</MsgID><Status><![CDATA[success]]></Status>");
+            Assert.Equal(WxEventConst.TEMPLATESENDJOBFINISH, finished.Event);
         }
 
         [Fact]
