@@ -15,11 +15,8 @@ namespace TravelWXLib.Models
 
         public WxImageMessage() { this.MsgId = string.Empty; this.PicUrl = string.Empty; this.MediaId = string.Empty; }
         public WxImageMessage(string toUser, string fromUser, DateTime createTime) : this(toUser, fromUser, createTime, string.Empty, string.Empty, string.Empty) { }
-        /// <summary>
-        /// MsgType is set to TEXT, not IMAGE; the XML output writes "image" regardless.
-        /// </summary>
         public WxImageMessage(string toUser, string fromUser, DateTime createTime, string msgId, string picUrl, string mediaId)
-            : base(toUser, fromUser, createTime, WxMsgTypeConst.TEXT)
+            : base(toUser, fromUser, createTime, WxMsgTypeConst.IMAGE)
         {
             this.MsgId = msgId;
             this.PicUrl = picUrl;
@@ -28,8 +25,7 @@ namespace TravelWXLib.Models
 
         public string ToXmlText()
         {
-            // CreateTime holds only milliseconds since midnight, as a whole number, not a Unix
-            // time; for 10:00:00 it is 36000000.
+            // CreateTime is written as a Unix time in seconds.
             string text = string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
@@ -39,7 +35,7 @@ namespace TravelWXLib.Models
                                         "<MediaId><![CDATA[{3}]]></MediaId>\r\n" +
                                         "</Image>\r\n" +
                                         "</xml>",
-                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.MediaId);
+                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.MediaId);
             return text;
         }
 

@@ -19,7 +19,7 @@ namespace TravelWXLib.Models
         /// Note the parameter order: url comes before description.
         /// </summary>
         public WxLinkMessage(string toUser, string fromUser, DateTime createTime, string msgId, string title, string url, string description)
-            : base(toUser, fromUser, createTime, WxMsgTypeConst.TEXT)
+            : base(toUser, fromUser, createTime, WxMsgTypeConst.LINK)
         {
             this.MsgId = msgId;
             this.Title = title;
@@ -39,7 +39,7 @@ namespace TravelWXLib.Models
                                         "<Url><![CDATA[{4}]]></Url>\r\n" +
                                         "<MsgId>{5}</MsgId>\r\n" +
                                         "</xml>",
-                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.Description, this.Url, this.MsgId, this.Title);
+                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Description, this.Url, this.MsgId, this.Title);
 
             return text;
         }

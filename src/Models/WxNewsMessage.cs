@@ -58,7 +58,7 @@ namespace TravelWXLib.Models
                                         "<CreateTime>{2}</CreateTime>\r\n" +
                                         "<MsgType><![CDATA[news]]></MsgType>\r\n" +
                                         "<ArticleCount>{3}</ArticleCount>\r\n<Articles>\r\n",
-                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.Articles.Count);
+                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Articles.Count);
             strb.Append(text);
 
             foreach (WxNewsItem item in this.Articles)

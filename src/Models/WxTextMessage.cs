@@ -36,7 +36,7 @@ namespace TravelWXLib.Models
                                         "<Content><![CDATA[{3}]]></Content>\r\n" +
                                         "<MsgId>{4}</MsgId>\r\n" +
                                         "</xml>", 
-                                        this.ToUser, this.FromUser, (int)this.CreateTime.TimeOfDay.TotalMilliseconds, this.Content, this.MsgId);
+                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Content, this.MsgId);
             return text;
         }
 

@@ -104,14 +104,14 @@ namespace TravelWXLib.Tests
         {
             XElement root = XElement.Parse(xml);
             Assert.Equal(("oFollower01", "gh_travel", msgType), ((string)root.Element("ToUserName"), (string)root.Element("FromUserName"), (string)root.Element("MsgType")));
-            Assert.True(int.TryParse((string)root.Element("CreateTime"), out _));
+            Assert.Equal(sent, DateTimeOffset.FromUnixTimeSeconds((long)root.Element("CreateTime")).LocalDateTime);
             return root;
         }
 
         [Fact]
         public void PassiveRepliesHoldEveryField()
         {
-            DateTime now = new DateTime(2026, 12, 13, 10, 30, 15, 250);
+            DateTime now = sent;
 
             XElement text = reply(new WxTextMessage("oFollower01", "gh_travel", now, "31", "Rooms <free> & ready").ToXmlText(), "text");
             Assert.Equal(("Rooms <free> & ready", "31"), ((string)text.Element("Content"), (string)text.Element("MsgId")));
