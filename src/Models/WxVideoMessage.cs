@@ -15,10 +15,10 @@ namespace TravelWXLib.Models
         public WxVideoMessage() { this.MsgId = string.Empty; this.MediaId = string.Empty; this.ThumbMediaId = string.Empty; }
         public WxVideoMessage(string toUser, string fromUser, DateTime createTime) : this(toUser, fromUser, createTime, string.Empty, string.Empty) { }
         /// <summary>
-        /// MsgType is set to TEXT and ThumbMediaId is always cleared.
+        /// ThumbMediaId is always cleared.
         /// </summary>
         public WxVideoMessage(string toUser, string fromUser, DateTime createTime, string msgId, string mediaId)
-            : base(toUser, fromUser, createTime, WxMsgTypeConst.TEXT)
+            : base(toUser, fromUser, createTime, WxMsgTypeConst.VIDEO)
         {
             this.MsgId = msgId;
             this.MediaId = mediaId;

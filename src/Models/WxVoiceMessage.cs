@@ -16,10 +16,10 @@ namespace TravelWXLib.Models
         public WxVoiceMessage() { this.MsgId = string.Empty; this.MediaId = string.Empty; this.MediaFormat = string.Empty; }
         public WxVoiceMessage(string toUser, string fromUser, DateTime createTime) : this(toUser, fromUser, createTime, string.Empty, string.Empty) { }
         /// <summary>
-        /// MsgType is set to TEXT and MediaFormat is always cleared.
+        /// MediaFormat is always cleared.
         /// </summary>
         public WxVoiceMessage(string toUser, string fromUser, DateTime createTime, string msgId, string mediaId)
-            : base(toUser, fromUser, createTime, WxMsgTypeConst.TEXT)
+            : base(toUser, fromUser, createTime, WxMsgTypeConst.VOICE)
         {
             this.MsgId = msgId;
             this.MediaId = mediaId;
