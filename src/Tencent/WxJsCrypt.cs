@@ -43,8 +43,8 @@ namespace TravelWXLib.Tencent
             try { 
             SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
             
-            // ASCII encoding turns any non-ASCII character into "?" before hashing.
-            byte[] bytes_in = new ASCIIEncoding().GetBytes(rawString);
+            // Hashed as UTF-8, like the platform; ASCII text gives the same bytes either way.
+            byte[] bytes_in = Encoding.UTF8.GetBytes(rawString);
             // The output is 40 lowercase hex characters, and any failure returns an empty string.
             result = BitConverter.ToString(sha1.ComputeHash(bytes_in)).Replace("-", "");
 
