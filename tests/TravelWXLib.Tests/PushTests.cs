@@ -111,22 +111,20 @@ namespace TravelWXLib.Tests
         [Fact]
         public void PassiveRepliesHoldEveryField()
         {
-            DateTime now = sent;
-
-            XElement text = reply(new WxTextMessage("oFollower01", "gh_travel", now, "31", "Rooms <free> & ready").ToXmlText(), "text");
+            XElement text = reply(new WxTextMessage("oFollower01", "gh_travel", sent, "31", "Rooms <free> & ready").ToXmlText(), "text");
             Assert.Equal(("Rooms <free> & ready", "31"), ((string)text.Element("Content"), (string)text.Element("MsgId")));
 
-            XElement image = reply(new WxImageMessage("oFollower01", "gh_travel", now, "32", "http://mmbiz.example/p.jpg", "media-1").ToXmlText(), "image");
+            XElement image = reply(new WxImageMessage("oFollower01", "gh_travel", sent, "32", "http://mmbiz.example/p.jpg", "media-1").ToXmlText(), "image");
             Assert.Equal("media-1", (string)image.Element("Image").Element("MediaId"));
 
-            WxNewsMessage news = new WxNewsMessage("oFollower01", "gh_travel", now, new WxNewsItem("Lake tour", "Two days", "http://travel.example/lake.jpg", "http://travel.example/lake"));
+            WxNewsMessage news = new WxNewsMessage("oFollower01", "gh_travel", sent, new WxNewsItem("Lake tour", "Two days", "http://travel.example/lake.jpg", "http://travel.example/lake"));
             news.Articles.Add(new WxNewsItem("City walk", "One day", "http://travel.example/city.jpg", "http://travel.example/city"));
             XElement newsXml = reply(news.ToXmlText(), "news");
             Assert.Equal("2", (string)newsXml.Element("ArticleCount"));
             Assert.Equal(new[] { "City walk", "One day", "http://travel.example/city.jpg", "http://travel.example/city" },
                 newsXml.Element("Articles").Elements("item").Last().Elements().Select(e => e.Value));
 
-            XElement link = reply(new WxLinkMessage("oFollower01", "gh_travel", now, "34", "Lake tour", "http://travel.example/lake", "Two days").ToXmlText(), "link");
+            XElement link = reply(new WxLinkMessage("oFollower01", "gh_travel", sent, "34", "Lake tour", "http://travel.example/lake", "Two days").ToXmlText(), "link");
             Assert.Equal(("Lake tour", "Two days", "http://travel.example/lake", "34"),
                 ((string)link.Element("Title"), (string)link.Element("Description"), (string)link.Element("Url"), (string)link.Element("MsgId")));
         }
