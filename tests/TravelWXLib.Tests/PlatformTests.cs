@@ -11,7 +11,8 @@ using Xunit;
 namespace TravelWXLib.Tests
 {
     /// <summary>
-    /// Jobs 4 to 9, through WXAppRuntime against the platform stand-in.
+    /// Menus, QR codes, follower info, the web login and messages, through WXAppRuntime against the
+    /// platform stand-in.
     /// </summary>
     public class PlatformTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace TravelWXLib.Tests
 {
     /// <summary>
-    /// Jobs 10 and 11: the XML the platform pushes, and the passive replies written back.
+    /// The XML the platform pushes, and the passive replies written back.
     /// </summary>
     public class PushTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace TravelWXLib.Tests
 {
     /// <summary>
-    /// Jobs 1 to 3: the access token, the JS-API ticket and the JS-SDK signature, kept in Redis.
+    /// The access token, the JS-API ticket and the JS-SDK signature, kept in Redis.
     /// </summary>
     public class TokenTests
     {
