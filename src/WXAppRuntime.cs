@@ -65,7 +65,7 @@ namespace TravelWXLib
         {
             string token = string.Empty;
             // Returns an empty string when no result comes back.
-            AccessTokenResult result = fetchNextAccessTokenAsync();
+            AccessTokenResult result = fetchNextAccessToken();
 
             if (result != null)
             {
@@ -304,7 +304,7 @@ namespace TravelWXLib
             return httpClient.Execute(request);
         }
 
-        AccessTokenResult fetchNextAccessTokenAsync()
+        AccessTokenResult fetchNextAccessToken()
         {
             WxHttpClient httpClient = new WxHttpClient();
 
@@ -314,7 +314,7 @@ namespace TravelWXLib
 
 
 
-        public void Dispose(bool disposed)
+        public void Dispose(bool disposing)
         {
 
 

@@ -228,7 +228,7 @@ namespace TravelWXLib
             request.AddJsonBody(jsonText);
             return Execute(request);
         }
-        internal ResponseResult postMessage(string access_token, string templetId, string openId, string jsonText)
+        internal ResponseResult postMessage(string access_token, string templateId, string openId, string jsonText)
         {
             RestRequest request = new RestRequest();
             request.Method = Method.POST;
@@ -278,7 +278,7 @@ namespace TravelWXLib
 
 
 
-        public void Dispose(bool disposed)
+        public void Dispose(bool disposing)
         {
 
         }

@@ -56,9 +56,9 @@ namespace TravelWXLib.Models
             if (baseMsg.MsgType == WxMsgTypeConst.EVENT)
             {
                 // A missing Event element throws here, because Value is read on a null element.
-                var eventKey = root.Element("Event").Value.ToUpper();
-                var key = eventKey.toWxEventConst();
-                switch (key)
+                var eventName = root.Element("Event").Value.ToUpper();
+                var eventType = eventName.toWxEventConst();
+                switch (eventType)
                 {
                     case WxEventConst.CLICK:
                         return parseMenuEventMessage(root);
@@ -84,7 +84,7 @@ namespace TravelWXLib.Models
                     // Events without their own parser keep only the base fields and their Event.
                     default:
                         WxEventMessage evt = parseBase<WxEventMessage>(root);
-                        evt.Event = key;
+                        evt.Event = eventType;
                         return evt;
                 }
             }
