@@ -20,7 +20,7 @@ namespace TravelWXLib
 
         public static string getShowQrcodeUrl(string ticket)
         {
-            string url = string.Format("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}", WXUtility.TicketEncode(ticket));
+            string url = string.Format("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}", TicketEncode(ticket));
             return url;
         }
 

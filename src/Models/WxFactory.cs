@@ -130,7 +130,7 @@ namespace TravelWXLib.Models
         {
             WxTextMessage msg = parseBase<WxTextMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string content = xml.Element("Content").Value;
 
             msg.MsgId = msgId;
@@ -143,7 +143,7 @@ namespace TravelWXLib.Models
         {
             WxLinkMessage msg = parseBase<WxLinkMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string title = xml.Element("Title").Value;
             string desc = xml.Element("Description").Value;
             string url = xml.Element("Url").Value;
@@ -160,7 +160,7 @@ namespace TravelWXLib.Models
         {
             WxImageMessage msg = parseBase<WxImageMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string picUrl = xml.Element("PicUrl").Value;
 
             msg.MsgId = msgId;
@@ -173,7 +173,7 @@ namespace TravelWXLib.Models
         {
             WxVoiceMessage msg = parseBase<WxVoiceMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string mediaId = xml.Element("MediaId").Value;
             string format = xml.Element("Format").Value;
 
@@ -188,7 +188,7 @@ namespace TravelWXLib.Models
         {
             WxVideoMessage msg = parseBase<WxVideoMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string mediaId = xml.Element("MediaId").Value;
             string thumb = xml.Element("ThumbMediaId").Value;
 
@@ -206,7 +206,7 @@ namespace TravelWXLib.Models
         {
             WxLocationMessage msg = parseBase<WxLocationMessage>(xml);
 
-            string msgId = xml.Element("MsgId").Value.ToString();
+            string msgId = xml.Element("MsgId").Value;
             string latitude = xml.Element("Latitude").Value;
             string longitude = xml.Element("Longitude").Value;
 
@@ -238,7 +238,7 @@ namespace TravelWXLib.Models
             // Ticket is optional here, unlike in the scan event, where a missing one throws.
             var ticket = xml.Elements().FirstOrDefault(x => x.Name == "Ticket");
             if (ticket != null)
-                evt.Ticket = ticket.Value.ToString();
+                evt.Ticket = ticket.Value;
 
             return evt;
         }
@@ -247,8 +247,8 @@ namespace TravelWXLib.Models
             WxEnterEventMessage evt = parseBase<WxEnterEventMessage>(xml);
 
             // eventName is read but not used; Event is always set to ENTER.
-            var eventName = xml.Element("Event").Value.ToString();
-            var msgId = xml.Element("MsgId").Value.ToString();
+            var eventName = xml.Element("Event").Value;
+            var msgId = xml.Element("MsgId").Value;
 
             evt.Event = WxEventConst.ENTER;
             evt.MsgId = msgId;
@@ -259,7 +259,7 @@ namespace TravelWXLib.Models
         {
             WxMenuEventMessage evt = parseBase<WxMenuEventMessage>(xml);
 
-            var eventName = xml.Element("Event").Value.ToString();
+            var eventName = xml.Element("Event").Value;
             string eventKey = xml.Element("EventKey").Value;
 
             evt.Event = eventName.toWxEventConst();
@@ -272,7 +272,7 @@ namespace TravelWXLib.Models
         {
             WxLocationEventMessage evt = parseBase<WxLocationEventMessage>(xml);
 
-            var eventName = xml.Element("Event").Value.ToString();
+            var eventName = xml.Element("Event").Value;
 
             evt.Event = eventName.toWxEventConst();
             evt.Latitude = xml.Element("Latitude").Value;
@@ -285,7 +285,7 @@ namespace TravelWXLib.Models
         {
             WxScanEventMessage evt = parseBase<WxScanEventMessage>(xml);
 
-            var eventName = xml.Element("Event").Value.ToString();
+            var eventName = xml.Element("Event").Value;
             string eventKey = xml.Element("EventKey").Value;
 
             evt.Event = eventName.toWxEventConst();
@@ -299,7 +299,7 @@ namespace TravelWXLib.Models
         {
             WxScanMenuEventMessage evt = parseBase<WxScanMenuEventMessage>(xml);
 
-            var eventName = xml.Element("Event").Value.ToString();
+            var eventName = xml.Element("Event").Value;
             string eventKey = xml.Element("EventKey").Value;
 
             // ScanCodeInfo, ScanType and ScanResult must all exist, or this throws.

@@ -16,7 +16,7 @@ namespace TravelWXLib.Models
         //应用URL
         public string Url { get; set; }
         //模板数据集
-        public System.Collections.Generic.Dictionary<string, string> Data { get; set; }
+        public Dictionary<string, string> Data { get; set; }
 
         /// <summary>
         /// Data stays null here, so ToJsonText throws until Data is set.
@@ -27,7 +27,7 @@ namespace TravelWXLib.Models
             this.ToUser = toUser;
             this.FromUser = fromUser;
             this.CreateTime = createTime;
-            this.Data = new System.Collections.Generic.Dictionary<string, string>();
+            this.Data = new Dictionary<string, string>();
         }
 
         public string ToJsonText(string toOpenId)
@@ -45,7 +45,7 @@ namespace TravelWXLib.Models
             // Takes off the last comma so the JSON stays valid; with empty Data the last character
             // is '{' and nothing is removed.
             if (strb[strb.Length - 1] == ',')
-                strb = strb.Remove(strb.Length - 1, 1);
+                strb.Remove(strb.Length - 1, 1);
             strb.Append("}");
             strb.Append("}");
             // All ' become "; values were escaped, so only the structural quotes are changed.

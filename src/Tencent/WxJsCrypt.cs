@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using System.Security.Cryptography;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 
 namespace TravelWXLib.Tencent
 {
@@ -50,7 +48,7 @@ namespace TravelWXLib.Tencent
 
             result = result.ToLower();
             }
-            catch (Exception exp)
+            catch (Exception)
             {
             }
             return result;
