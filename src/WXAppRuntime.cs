@@ -147,8 +147,7 @@ namespace TravelWXLib
             string tokenKey = string.Format("AppId:{0}:signature", appInfo.AppId);
 
             // Returns null when nothing has been saved under this key.
-            string sig = redisContext.Client.StringGet(tokenKey);
-            return sig;
+            return redisContext.Client.StringGet(tokenKey);
         }
 
         /// <summary>
@@ -170,9 +169,7 @@ namespace TravelWXLib
         public ResponseResult PostMenuCreate(string access_token, string menucontext)
         {
             WxHttpClient httpClient = new WxHttpClient();
-            ResponseResult result = httpClient.PostMenuCreate(access_token, menucontext);
-
-            return result;
+            return httpClient.PostMenuCreate(access_token, menucontext);
         } 
         #endregion
 
@@ -279,10 +276,8 @@ namespace TravelWXLib
         public static string getOAuthRedirectUri(string uri, string state, string scope ="snsapi_base")
         {
             // redirect_uri is URL-encoded because it travels as a query value.
-            string loginUri = string.Format("https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}&connect_redirect=1#wechat_redirect",
+            return string.Format("https://open.weixin.qq.com/connect/oauth2/authorize?appid={0}&redirect_uri={1}&response_type=code&scope={2}&state={3}&connect_redirect=1#wechat_redirect",
             WxAppInfo.AppId, HttpUtility.UrlEncode(uri), scope, state);
-
-            return loginUri;
         }
 
 
@@ -293,12 +288,11 @@ namespace TravelWXLib
         ResponseResult fetchNextJsApiToken(string access_token)
         {
             // The token goes into the resource path, and the request goes to the cgi-bin base URL.
-            string urlFormat = string.Format("ticket/getticket?access_token={0}&type=jsapi", access_token);
             RestRequest request = new RestRequest();
             request.Method = Method.GET;
             request.RequestFormat = DataFormat.Json;
             request.JsonSerializer = new StringAsJsonSerializer();
-            request.Resource = string.Format(urlFormat);
+            request.Resource = string.Format("ticket/getticket?access_token={0}&type=jsapi", access_token);
 
             WxHttpClient httpClient = new WxHttpClient();
             return httpClient.Execute(request);

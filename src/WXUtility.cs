@@ -20,21 +20,18 @@ namespace TravelWXLib
 
         public static string getShowQrcodeUrl(string ticket)
         {
-            string url = string.Format("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}", TicketEncode(ticket));
-            return url;
+            return string.Format("https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}", TicketEncode(ticket));
         }
 
         public static string UrlDecode(string url)
         {
             // The escaped slash becomes "/" before decoding.
-            string retUrl = HttpUtility.UrlDecode(url.Replace("\\/", "/"));
-            return retUrl;
+            return HttpUtility.UrlDecode(url.Replace("\\/", "/"));
         }
 
         public static string UrlEncode(string url)
         {
-            string retUrl = HttpUtility.UrlEncode(url);
-            return retUrl;
+            return HttpUtility.UrlEncode(url);
         }
     }
 }

@@ -97,7 +97,6 @@ namespace TravelWXLib
                 baseUrl + urlParameter, sw.ElapsedMilliseconds,
                 response.ErrorMessage, response.ErrorException, response.Content));
             sw.Stop();
-            sw = null;
             return result;
         }
         #endregion
@@ -266,10 +265,8 @@ namespace TravelWXLib
                     continue;
                 }
                 string[] pairs = new string[2] { s.Substring(0, pos), s.Substring(pos + 1) };
-                if (pairs.Length != 2)
-                    continue;
-                pairs[0] = pairs[0].Replace("\"", "").Replace("{", "").Replace("}", "");
-                pairs[1] = pairs[1].Replace("\"", "").Replace("{", "").Replace("}", "");
+                pairs[0] = pairs[0].Replace(quote, "").Replace("{", "").Replace("}", "");
+                pairs[1] = pairs[1].Replace(quote, "").Replace("{", "").Replace("}", "");
 
                 codes.Add(new KeyValuePair<string, string>(pairs[0], pairs[1]));
             }

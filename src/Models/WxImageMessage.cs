@@ -26,7 +26,7 @@ namespace TravelWXLib.Models
         public string ToXmlText()
         {
             // CreateTime is written as a Unix time in seconds.
-            string text = string.Format("<xml>\r\n" +
+            return string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
                                         "<CreateTime>{2}</CreateTime>\r\n" +
@@ -36,7 +36,6 @@ namespace TravelWXLib.Models
                                         "</Image>\r\n" +
                                         "</xml>",
                                         this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.MediaId);
-            return text;
         }
 
         public string ToJsonText(string toOpenId)

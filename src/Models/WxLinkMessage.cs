@@ -29,7 +29,7 @@ namespace TravelWXLib.Models
 
         public string ToXmlText()
         {
-            string text = string.Format("<xml>\r\n" +
+            return string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
                                         "<CreateTime>{2}</CreateTime>\r\n" +
@@ -40,8 +40,6 @@ namespace TravelWXLib.Models
                                         "<MsgId>{5}</MsgId>\r\n" +
                                         "</xml>",
                                         this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Description, this.Url, this.MsgId, this.Title);
-
-            return text;
         }
     }
 }

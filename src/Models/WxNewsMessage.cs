@@ -52,27 +52,25 @@ namespace TravelWXLib.Models
             StringBuilder strb = new StringBuilder(256);
             // The article count is taken at formatting time and must match the number of items
             // written below.
-            string text = string.Format("<xml>\r\n" +
+            strb.Append(string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
                                         "<CreateTime>{2}</CreateTime>\r\n" +
                                         "<MsgType><![CDATA[news]]></MsgType>\r\n" +
                                         "<ArticleCount>{3}</ArticleCount>\r\n<Articles>\r\n",
-                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Articles.Count);
-            strb.Append(text);
+                                        this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Articles.Count));
 
             foreach (WxNewsItem item in this.Articles)
             {
                 // Values go inside CDATA unescaped; a "]]>" in a value would end the section
                 // early.
-                string strItem = string.Format("<item>\r\n" +
+                strb.Append(string.Format("<item>\r\n" +
                                         "<Title><![CDATA[{0}]]></Title> \r\n" +
                                         "<Description><![CDATA[{1}]]></Description>\r\n" +
                                         "<PicUrl><![CDATA[{2}]]></PicUrl>\r\n" +
                                         "<Url><![CDATA[{3}]]></Url>\r\n" +
                                         "</item>",
-                                        item.Title, item.Description, item.PicUrl, item.Url);
-                strb.Append(strItem);
+                                        item.Title, item.Description, item.PicUrl, item.Url));
             }
             strb.Append("</Articles>\r\n</xml>");
 
@@ -84,15 +82,13 @@ namespace TravelWXLib.Models
             StringBuilder strb = new StringBuilder(1024);
             // Single quotes are turned into double quotes at the end, so escaped values must not
             // keep a raw '.
-            string header = "{'touser':'" + jsonEscape(toOpenId) + "','msgtype':'news','news':{ 'articles': [";
-            strb.Append(header);
+            strb.Append("{'touser':'" + jsonEscape(toOpenId) + "','msgtype':'news','news':{ 'articles': [");
             string spliter = "";
             foreach (WxNewsItem item in this.Articles)
             {
                 // Url and PicUrl are URL-decoded before escaping, so a percent-encoded address
                 // such as %2F is sent as /.
-                string t = spliter + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.PicUrl)) + "'}";
-                strb.Append(t);
+                strb.Append(spliter + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.PicUrl)) + "'}");
                 // A comma goes before every item except the first.
                 spliter = ",";
             }

@@ -33,14 +33,12 @@ namespace TravelWXLib.Models
         public string ToJsonText(string toOpenId)
         {
             StringBuilder strb = new StringBuilder(1024);
-            string s = "{'touser':'" + jsonEscape(toOpenId) + "','template_id':'" + jsonEscape(TemplateId) + "','url':'" + jsonEscape(this.Url) + "',";
-            strb.Append(s);
+            strb.Append("{'touser':'" + jsonEscape(toOpenId) + "','template_id':'" + jsonEscape(TemplateId) + "','url':'" + jsonEscape(this.Url) + "',");
             strb.Append("'data': {");
             foreach (KeyValuePair<string, string> kv in this.Data)
             {
                 // Each entry ends with a comma; the trailing one is removed below.
-                string s2 = "'" + jsonEscape(kv.Key) + "': {'value':'" + jsonEscape(kv.Value) + "','color':'" + this.colorText(kv.Key) + "'},";
-                strb.Append(s2);
+                strb.Append("'" + jsonEscape(kv.Key) + "': {'value':'" + jsonEscape(kv.Value) + "','color':'" + this.colorText(kv.Key) + "'},");
             }
             // Takes off the last comma so the JSON stays valid; with empty Data the last character
             // is '{' and nothing is removed.

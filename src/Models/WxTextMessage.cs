@@ -28,7 +28,7 @@ namespace TravelWXLib.Models
         {
             // Content goes inside CDATA without escaping, so a "]]>" in Content would break the
             // XML.
-            string text = string.Format("<xml>\r\n" +
+            return string.Format("<xml>\r\n" +
                                         "<ToUserName><![CDATA[{0}]]></ToUserName>\r\n" +
                                         "<FromUserName><![CDATA[{1}]]></FromUserName>\r\n" +
                                         "<CreateTime>{2}</CreateTime>\r\n" +
@@ -37,7 +37,6 @@ namespace TravelWXLib.Models
                                         "<MsgId>{4}</MsgId>\r\n" +
                                         "</xml>", 
                                         this.ToUser, this.FromUser, new DateTimeOffset(this.CreateTime).ToUnixTimeSeconds(), this.Content, this.MsgId);
-            return text;
         }
 
         public string ToJsonText(string toOpenId)
