@@ -83,14 +83,14 @@ namespace TravelWXLib.Models
             // Single quotes are turned into double quotes at the end, so escaped values must not
             // keep a raw '.
             strb.Append("{'touser':'" + jsonEscape(toOpenId) + "','msgtype':'news','news':{ 'articles': [");
-            string spliter = "";
+            string separator = "";
             foreach (WxNewsItem item in this.Articles)
             {
                 // Url and PicUrl are URL-decoded before escaping, so a percent-encoded address
                 // such as %2F is sent as /.
-                strb.Append(spliter + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.PicUrl)) + "'}");
+                strb.Append(separator + "{ 'title':'" + jsonEscape(item.Title) + "', 'description' : '" + jsonEscape(item.Description) + "','url' :  '" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.Url)) + "','picurl':'" + jsonEscape(System.Web.HttpUtility.UrlDecode(item.PicUrl)) + "'}");
                 // A comma goes before every item except the first.
-                spliter = ",";
+                separator = ",";
             }
             strb.Append(" ] }}");
             // Replace acts on the whole builder, including the escaped content, which has no raw '
