@@ -9,7 +9,7 @@ namespace TravelWXLib
         {
             // The JSON-escaped "\/" becomes "/" before the whole ticket is URL-encoded, so a\/b+c=
             // becomes a%2fb%2bc%3d.
-            return HttpUtility.UrlEncode(ticket.Replace("\\/", "/"));
+            return UrlEncode(ticket.Replace("\\/", "/"));
         }
 
         public static string TicketDecode(string ticket)
